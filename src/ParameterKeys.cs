@@ -1,0 +1,13 @@
+using FeatureGenerics;
+using NetworkLayout;
+
+/// <summary>
+/// Dictionary keys for the Clo parameters; renaming a value breaks lookups through Parameters.
+/// </summary>
+internal static class ParameterKeys
+{
+    public static string ScheduleKey { get { return "CLO_Schedule"; } }
+    public static string AuxiliaryKeyOne { get { return "CLO_Scene"; } }
+    public static string AuxiliaryKeyTwo { get { return "CLO_DimLevel"; } }
+    public static string AuxiliaryKeyThree { get { return "CLO_WorkingHours"; } }
+}
