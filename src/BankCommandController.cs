@@ -17,12 +17,12 @@ internal class BankCommandController : CloHidFeatureScript
         return new List<ushort>();
     }
 
-    protected override void RequestState(NetworkNode node)
+    protected override void OnNodeRead(NetworkNode node)
     {
         ReadMemoryBank((ushort)ResourceLookup.GetInt(4), (byte)ResourceLookup.GetInt(5), (byte)ResourceLookup.GetInt(0), OnMessageReceived, node);
     }
 
-    protected override void ProcessReply(CommunicationMessage message)
+    protected override void OnMessageReceived(CommunicationMessage message)
     {
         byte value = message.Data[ResourceLookup.GetInt(1)];
         value &= (byte)ResourceLookup.GetInt(2);

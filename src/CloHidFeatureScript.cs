@@ -2,7 +2,6 @@ using System.Data;
 
 using CommLayerInterface;
 using FeatureGenerics.Scripts;
-using FeatureGenerics.Base;
 using CommLayer;
 using Utility;
 using NetworkLayout;

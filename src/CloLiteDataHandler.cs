@@ -4,8 +4,6 @@ using System.Collections.Generic;
 
 using FeatureGenerics;
 using FeatureGenerics.DataHandler;
-using FeatureGenerics.GenericObjectModel;
-using FeatureGenerics.FeatureModel;
 using FeatureGenerics.ViewModel;
 
 using FeatureClo;
@@ -18,7 +16,7 @@ using Utility;
 class CloLiteDataHandler : FeatureDataHandlerBase, IFileDataHandler
 {
     public CloLiteDataHandler(CloLiteViewModel model)
-        : base(model, FeatureSet.CloLite)
+        : base(model, FeatureSet.CloLite.FeatureId)
     { 
     }
 
@@ -236,7 +234,7 @@ class CloLiteDataHandler : FeatureDataHandlerBase, IFileDataHandler
             // step 25 with StepValue 100 gives 2500 hours. Each row becomes one scene in order.
             workingHours = (int)row["WorkingHours"] * model.StepValue;
             dimLevel = (int)row["DimLevel"];
-            newScene = new CLOScene(NewData.StepValue);
+            newScene = new CLOScene(NewData.StepValue, NewData.MaximumWorkingHours.Max, NewData.InitialPowerLevel.Max);
             newScene.WorkingHours.Value = workingHours;
             newScene.DimLevel.Value = dimLevel;
             actualSchedule.Parameters.Add(newScene);

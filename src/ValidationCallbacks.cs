@@ -1,6 +1,5 @@
 using FeatureClo;
 using FeatureGenerics;
-using FeatureGenerics.Validation;
 using FeatureGenerics.ViewModel;
 using System;
 using System.Linq;
@@ -17,7 +16,7 @@ internal static class ValidationCallbacks
     /// </summary>
     /// <param name="viewModel">The view model to check</param>
     /// <exception cref="ArgumentException">Gets throw when the passed argument is incorrect</exception>
-    internal static void ValidateSchedule(FeatureViewModel viewModel)
+    internal static void ValidateModel(FeatureViewModel viewModel)
     {
         if (viewModel == null)
         {
@@ -46,7 +45,7 @@ internal static class ValidationCallbacks
     /// Checks if the schedule only contains accepted scenes. 
     /// </summary>
     /// <param name="viewModel"></param>
-    internal static void ValidateSchedule2(FeatureViewModel viewModel)
+    internal static void CorrectModel(FeatureViewModel viewModel)
     {
         if (viewModel == null)
         {

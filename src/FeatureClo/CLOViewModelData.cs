@@ -1,6 +1,5 @@
 using System.Linq;
 using DeviceLayerInterface;
-using FeatureGenerics.Validator;
 using FeatureGenerics.ViewModel;
 
 namespace FeatureClo

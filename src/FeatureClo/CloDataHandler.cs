@@ -21,7 +21,7 @@ namespace FeatureClo
         /// Class constructor. Instantiates the class and initializes it.
         /// </summary>
         /// <param name="model">View model of the Clo feature.</param>
-        public CloDataHandler(CLOViewModel model) : base(model, Utility.FeatureSet.Clo)
+        public CloDataHandler(CLOViewModel model) : base(model, Utility.FeatureSet.Clo.FeatureId)
         {
         }
 

@@ -2,9 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 
 using FeatureGenerics.ViewModel;
-using FeatureGenerics.GenericObjectModel;
 using FeatureGenerics.Scripts;
-using FeatureGenerics.Base;
 using CommLayerInterface;
 using Utility;
 using CommLayer;

@@ -18,7 +18,7 @@ namespace FeatureClo
         /// Class constructor. Instantiates the class and initializes it.
         /// </summary>
         /// <param name="model">View model of the Clo HID feature.</param>
-        public CloHidDataHandler(CloHidViewModel model) : base(model, Utility.FeatureSet.CloHid)
+        public CloHidDataHandler(CloHidViewModel model) : base(model, Utility.FeatureSet.CloHid.FeatureId)
         {
         }
 

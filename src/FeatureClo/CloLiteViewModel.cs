@@ -1,8 +1,5 @@
 using FeatureGenerics;
-using FeatureGenerics.Base;
-using FeatureGenerics.Communication;
 using FeatureGenerics.DataHandler;
-using FeatureGenerics.GenericObjectModel;
 using FeatureGenerics.ViewModel;
 using System.Linq;
 using Utility;
