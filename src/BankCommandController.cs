@@ -13,8 +13,7 @@ internal class BankCommandController : CloHidFeatureScript
 
     public override List<ushort> UsedMemoryBanks()
     {
-        // Reports no banks, even though state is read from a memory bank.
-        return new List<ushort>();
+        return new List<ushort> { (ushort)ResourceLookup.GetInt(4) };
     }
 
     protected override void OnNodeRead(NetworkNode node)

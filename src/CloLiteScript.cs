@@ -55,15 +55,15 @@ internal class CloLiteScript : CloScript
         foreach (CloScene scene in scenes)
         {
 
-            if (scene.Time < 1)
+            if (scene.Time < 0)
             {
-                throw new ArgumentException(string.Format(FeatureGenerics.FeatureGenericStrings.Script_FeatureValueNotWithinRange, "Scene time", "1 - 255"));
+                throw new ArgumentException(string.Format(FeatureGenerics.FeatureGenericStrings.Script_FeatureValueNotWithinRange, "Scene time", "0 - 255"));
             }
             
-            // This variant accepts dim levels from 1 to 9 only. Time must be at least 1.
-            if (scene.DimLevel > 9 || scene.DimLevel < 1)
+            // As in CloScript2, dim levels run from 0 to 100 and time starts at 0.
+            if (scene.DimLevel > 100 || scene.DimLevel < 0)
             {
-                throw new ArgumentException(String.Format(FeatureGenerics.FeatureGenericStrings.Script_FeatureValueNotWithinRange, "Dimlevel", "0 - 10"));
+                throw new ArgumentException(String.Format(FeatureGenerics.FeatureGenericStrings.Script_FeatureValueNotWithinRange, "Dimlevel", "0 - 100"));
             }
 
             // Bytes are written as a (time, dim level) pair per scene.

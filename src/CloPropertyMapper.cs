@@ -27,12 +27,12 @@ internal static partial class CloPropertyMapper
     {
         if (properties == null) return;
 
-        // A zero step value is stored first and then rejected; it would later serve as a divisor
+        // A zero step value is rejected before it is stored; it would later serve as a divisor
         // when hours are checked against the step size.
         if (properties.BurninHoursClipInterval != null)
         {
+            if (properties.BurninHoursClipInterval.Value == 0) throw new InvalidOperationException("CloMessageValidator: model.IntervalBcsRta <= 0");
             model.StepValue = properties.BurninHoursClipInterval.Value;
-            if (model.StepValue == 0) throw new InvalidOperationException("CloMessageValidator: model.IntervalBcsRta <= 0");
         }
 
         if (properties.MaxPowerLevel != null)

@@ -60,14 +60,14 @@ internal class CloScript2 : CloScript
         foreach (CloScene scene in scenes)
         {
 
-            // Each scene is stored as one byte for time and one for dim level. A time of 0 is
-            // rejected here.
-            if (scene.Time < 1)
+            // Each scene is stored as one byte for time and one for dim level. A time of 0, where
+            // every schedule starts, is accepted.
+            if (scene.Time < 0)
             {
-                throw new ArgumentException(string.Format(FeatureGenerics.FeatureGenericStrings.Script_FeatureValueNotWithinRange, "Scene time", "1 - 255"));
+                throw new ArgumentException(string.Format(FeatureGenerics.FeatureGenericStrings.Script_FeatureValueNotWithinRange, "Scene time", "0 - 255"));
             }
             
-            if (scene.DimLevel > 100 || scene.DimLevel < 1)
+            if (scene.DimLevel > 100 || scene.DimLevel < 0)
             {
                 throw new ArgumentException(String.Format(FeatureGenerics.FeatureGenericStrings.Script_FeatureValueNotWithinRange, "Dimlevel", "0 - 100"));
             }
