@@ -21,18 +21,15 @@ namespace FeatureGenerics.DataHandler
         public DataTable FeatureData { get; set; }
     }
 
+    /// <summary>
+    /// Only the host's project file reads the feature's id and version; the stand-in keeps the items.
+    /// </summary>
     public class FeatureData
     {
         public FeatureData(string featureId, int? featureIdExtension, int featureVersion)
         {
-            FeatureId = featureId;
-            FeatureIdExtension = featureIdExtension;
-            FeatureVersion = featureVersion;
         }
 
-        public string FeatureId { get; }
-        public int? FeatureIdExtension { get; }
-        public int FeatureVersion { get; }
         public Dictionary<string, FeatureItemData> ItemData { get; } = new Dictionary<string, FeatureItemData>();
     }
 

@@ -16,19 +16,17 @@ namespace FeatureGenerics.ViewModel
         Error
     }
 
+    /// <summary>
+    /// Only the host's display reads a serialized item's name, value and unit; the stand-in keeps
+    /// just the items that its callers add.
+    /// </summary>
     public class SerializedFeatureItemData
     {
         public SerializedFeatureItemData(string name, string value, string unit, List<SerializedFeatureItemData> itemValues)
         {
-            Name = name;
-            Value = value;
-            Unit = unit;
             ItemValues = itemValues ?? new List<SerializedFeatureItemData>();
         }
 
-        public string Name { get; }
-        public string Value { get; }
-        public string Unit { get; }
         public List<SerializedFeatureItemData> ItemValues { get; }
     }
 
@@ -170,11 +168,6 @@ namespace FeatureGenerics.ViewModel
         public override bool Equals(Parameter other)
         {
             return other is Parameter<T> parameter && EqualityComparer<T>.Default.Equals(_value, parameter._value);
-        }
-
-        public override SerializedFeatureItemData Serialize()
-        {
-            return new SerializedFeatureItemData(ReadableName, Convert.ToString(_value, CultureInfo.InvariantCulture), Unit, null);
         }
     }
 

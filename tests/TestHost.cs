@@ -20,11 +20,11 @@ namespace FeatureCloTests
         public NetworkNode Node { get; } = new NetworkNode();
         public List<string> Errors { get; } = new List<string>();
 
-        public static CLOViewModel CloModel(int step = 1000, int maxDimLevel = 100)
+        public static CLOViewModel CloModel(int step = 1000)
         {
             var plugin = new FeatureClo.FeatureClo();
             var model = (CLOViewModel)plugin.GetViewModel(1, plugin.FeatureId, null);
-            plugin.InitializeViewModel(new PropertiesClo { BurninHoursClipInterval = step, MaxPowerLevel = maxDimLevel }, model);
+            plugin.InitializeViewModel(new PropertiesClo { BurninHoursClipInterval = step, MaxPowerLevel = 100 }, model);
             return model;
         }
 
