@@ -137,12 +137,18 @@ class CloLiteDataHandler : FeatureDataHandlerBase, IFileDataHandler
         item = data.ItemData[FeatureSet.CloLite.Values];
         // The casts assume the table stores Int32 and Boolean, as GetFeatureData writes them;
         // other column types throw InvalidCastException.
-        viewModel.MaximumWorkingHours.Value = (int)item.FeatureData.Rows[0][FeatureSet.CloLite.MaximumWorkingHours];
-        item = data.ItemData[FeatureSet.CloLite.Values];
-        viewModel.InitialPowerLevel.Value = (int)item.FeatureData.Rows[0][FeatureSet.CloLite.InitialPowerLevel];
+        if (allowLoadingConfiguration)
+        {
+            viewModel.MaximumWorkingHours.Value = (int)item.FeatureData.Rows[0][FeatureSet.CloLite.MaximumWorkingHours];
+            item = data.ItemData[FeatureSet.CloLite.Values];
+            viewModel.InitialPowerLevel.Value = (int)item.FeatureData.Rows[0][FeatureSet.CloLite.InitialPowerLevel];
+        }
 
         item = data.ItemData[FeatureSet.CloLite.Enabled];
-        viewModel.FeatureEnabled = (Boolean)item.FeatureData.Rows[0][FeatureSet.CloLite.Enabled];
+        if (allowLoadingEnabled)
+        {
+            viewModel.FeatureEnabled = (Boolean)item.FeatureData.Rows[0][FeatureSet.CloLite.Enabled];
+        }
 
         // The result is validated but returned even if invalid; callers must check its validity.
         viewModel.Validate();
@@ -186,7 +192,7 @@ class CloLiteDataHandler : FeatureDataHandlerBase, IFileDataHandler
         ExecuteReadWriteFunction(() =>
         {
             ((CloScript)base.Script).WriteValues(scenes, base.WriteNode);
-        }, FeatureSet.Clo.Values);
+        }, FeatureSet.CloLite.Values);
 
     }
 

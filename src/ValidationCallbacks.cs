@@ -65,7 +65,7 @@ internal static class ValidationCallbacks
         if (amountOfScenes > maxAmountScenes)
         {
             // In case there are more scenes, remove the scenes which are not accepted. 
-            cloModel.Schedule.Parameters.RemoveRange(cloModel.MaxNumberOfScenes - 1, cloModel.Schedule.Parameters.Count() - cloModel.MaxNumberOfScenes);
+            cloModel.Schedule.Parameters.RemoveRange(cloModel.MaxNumberOfScenes, cloModel.Schedule.Parameters.Count() - cloModel.MaxNumberOfScenes);
         }
 
         // This step repairs values in place instead of reporting them, so the schedule it leaves

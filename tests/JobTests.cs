@@ -57,6 +57,9 @@ namespace FeatureCloTests
             DataTable values = data.ItemData["Values"].FeatureData;
             Assert.Equal(model.Schedule.Parameters.Select(s => s.WorkingHours.Value / 1000), values.Rows.Cast<DataRow>().Select(r => (int)r["WorkingHours"]));
             Assert.True(file.SetFeatureData(data, true, true).EqualsWithParams(model, true, true));
+            model.FeatureEnabled = false;
+            model.Schedule.Parameters[1].DimLevel.Value += 1;
+            Assert.True(file.SetFeatureData(data, false, false).EqualsWithParams(model, true, true));
         }
 
         [Theory]
@@ -128,6 +131,10 @@ namespace FeatureCloTests
 
             Assert.Equal(new[] { "Enabled", "Values" }, data.ItemData.Keys);
             Assert.Equal((30000, 55, true), (loaded.MaximumWorkingHours.Value, loaded.InitialPowerLevel.Value, loaded.FeatureEnabled));
+            model.InitialPowerLevel.Value = 60;
+            model.FeatureEnabled = false;
+            loaded = (CloLiteViewModelData)file.SetFeatureData(data, false, false);
+            Assert.Equal((30000, 60, false), (loaded.MaximumWorkingHours.Value, loaded.InitialPowerLevel.Value, loaded.FeatureEnabled));
         }
 
         [Fact]
@@ -168,6 +175,7 @@ namespace FeatureCloTests
             Assert.Equal(new[] { "Enabled" }, data.ItemData.Keys);
             Assert.True(loaded.FeatureEnabled);
             Assert.False(loaded.Reset.Value);
+            Assert.False(file.SetFeatureData(data, false, true).FeatureEnabled);
         }
 
         [Fact]

@@ -83,6 +83,7 @@ namespace FeatureCloTests
 
             model.ValidateAndCorrect();
             Assert.Equal(16, model.Schedule.Parameters.Count);
+            Assert.Equal(15000, model.Schedule.Parameters.Last().WorkingHours.Value);
             Assert.True(model.IsValid);
         }
 

@@ -63,9 +63,9 @@ namespace FeatureClo
             {
                 CLOScene scene = new CLOScene(stepValue, cloMaxWorkingHours, cloMaxDimLevel);
                 // Values accumulated as floats can truncate just below the target, so the last
-                // scene is set to stopLevel directly.
+                // scene is set to stopLevel and, after the first scene, to stopWorkingHours directly.
                 scene.DimLevel.Value = i == (numberOfScenes - 1) ? stopLevel : (int)dimLevel; // set stopvalue on the last scene
-                scene.WorkingHours.Value = (int)workingHours;
+                scene.WorkingHours.Value = i > 0 && i == (numberOfScenes - 1) ? stopWorkingHours : (int)workingHours;
                 container.Parameters.Add(scene);
                 workingHours += workHoursEqualStep;
                 dimLevel += dimLevelStep;

@@ -166,7 +166,10 @@ namespace FeatureClo
 
             // This expects at least one row holding a boolean. An empty table throws
             // IndexOutOfRangeException, and a DBNull value throws InvalidCastException.
-            tModel.FeatureEnabled = (bool)featureStreamData.FeatureData.Rows[0][Utility.FeatureSet.Clo.Enabled];
+            if (allowLoadingEnabled)
+            {
+                tModel.FeatureEnabled = (bool)featureStreamData.FeatureData.Rows[0][Utility.FeatureSet.Clo.Enabled];
+            }
 
             #endregion
 
@@ -178,7 +181,10 @@ namespace FeatureClo
 
             // Stored working hours are in step units; here they are multiplied back by the clone's
             // StepValue.
-            SetConfigurationData(clo, tModel);
+            if (allowLoadingConfiguration)
+            {
+                SetConfigurationData(clo, tModel);
+            }
 
             #endregion
 

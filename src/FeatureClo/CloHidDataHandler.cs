@@ -141,7 +141,10 @@ namespace FeatureClo
 
             // An empty table throws IndexOutOfRangeException, and a non-boolean value throws
             // InvalidCastException.
-            tModel.FeatureEnabled = (bool)featureStreamData.FeatureData.Rows[0][Utility.FeatureSet.CloHid.Enabled];
+            if (allowLoadingEnabled)
+            {
+                tModel.FeatureEnabled = (bool)featureStreamData.FeatureData.Rows[0][Utility.FeatureSet.CloHid.Enabled];
+            }
 
             #endregion
 
