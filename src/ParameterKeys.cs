@@ -7,7 +7,7 @@ using NetworkLayout;
 internal static class ParameterKeys
 {
     public static string ScheduleKey { get { return "CLO_Schedule"; } }
-    public static string AuxiliaryKeyOne { get { return "CLO_Scene"; } }
-    public static string AuxiliaryKeyTwo { get { return "CLO_DimLevel"; } }
-    public static string AuxiliaryKeyThree { get { return "CLO_WorkingHours"; } }
+    public static string SceneKey { get { return "CLO_Scene"; } }
+    public static string DimLevelKey { get { return "CLO_DimLevel"; } }
+    public static string WorkingHoursKey { get { return "CLO_WorkingHours"; } }
 }

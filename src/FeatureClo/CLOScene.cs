@@ -22,12 +22,12 @@ namespace FeatureClo
 
 		private readonly int _stepSize;
 
-		private readonly Parameter<int> _workingHours = new Parameter<int>(ParameterKeys.AuxiliaryKeyOne,Strings.CloWorkingHoursReadableName)
+		private readonly Parameter<int> _workingHours = new Parameter<int>(ParameterKeys.SceneKey,Strings.CloWorkingHoursReadableName)
 		{
 			Unit = FeatureGenerics.FeatureGenericStrings.ViewModel_Hours
 		};
 		
-		private readonly Parameter<int> _dimLevel = new Parameter<int>(ParameterKeys.AuxiliaryKeyTwo,Strings.CloDimLevelReadableName)
+		private readonly Parameter<int> _dimLevel = new Parameter<int>(ParameterKeys.DimLevelKey,Strings.CloDimLevelReadableName)
 		{
 			Unit = FeatureGenerics.FeatureGenericStrings.ViewModel_Percentage
 		};
@@ -235,8 +235,8 @@ namespace FeatureClo
 
 		private void BuildParameterList()
 		{
-			_parameters.Add(ParameterKeys.AuxiliaryKeyOne, _workingHours);
-			_parameters.Add(ParameterKeys.AuxiliaryKeyTwo, _dimLevel);
+			_parameters.Add(ParameterKeys.SceneKey, _workingHours);
+			_parameters.Add(ParameterKeys.DimLevelKey, _dimLevel);
 		}
 	}
 }
