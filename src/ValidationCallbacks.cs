@@ -104,32 +104,32 @@ internal static class ValidationCallbacks
 
         if (isValid == true)
         {
-            int workingHours = 0;
+            int sceneIndex = 0;
 
             foreach (CLOScene scene in viewModel.Schedule.Parameters)
             {
                 // The counter is 0 only for the first scene, so this branch applies to the first
                 // scene alone, which must start at 0 hours.
-                if (workingHours == 0)
+                if (sceneIndex == 0)
                 {
                     if (scene.WorkingHours.Value != 0)
                     {
-                        scene.WorkingHours.StatusMessage = string.Format(Strings.CLOIncorrectWorkingHours0, workingHours + 1);
+                        scene.WorkingHours.StatusMessage = string.Format(Strings.CLOIncorrectWorkingHours0, sceneIndex + 1);
                         scene.WorkingHours.Status = ParameterStatus.Error;
                     }
                 }
                 else if ((scene.WorkingHours.Value < previousWorkingHours))
                 {
-                    errorMessage.Append(string.Format(Strings.CLOIncorrectWorkingHoursHigher, workingHours + 1)); // Put the scene number + 1 in the status message, since it starts counting at 1 and the list at 0
+                    errorMessage.Append(string.Format(Strings.CLOIncorrectWorkingHoursHigher, sceneIndex + 1)); // Put the scene number + 1 in the status message, since it starts counting at 1 and the list at 0
                 }
                 else if ((scene.WorkingHours.Value == previousWorkingHours) && (scene.DimLevel.Value != previousDimming))
                 {
-                    errorMessage.Append(string.Format(Strings.CLOIncorrectWorkingHoursSame, workingHours + 1));// Put the scene number + 1 in the status message, since it starts counting at 1 and the list at 0
+                    errorMessage.Append(string.Format(Strings.CLOIncorrectWorkingHoursSame, sceneIndex + 1));// Put the scene number + 1 in the status message, since it starts counting at 1 and the list at 0
                 }
                 previousWorkingHours = scene.WorkingHours.Value;
                 previousDimming = scene.DimLevel.Value;
 
-                workingHours += 1;
+                sceneIndex += 1;
             }
             if (errorMessage.Length > 0)
             {
@@ -148,13 +148,13 @@ internal static class ValidationCallbacks
     {
         // The previous scene's hours and dim level are kept so each scene can be compared with the
         // one before it.
-        int minimalWorkingHours = 0;
-        int minimalDimLevel = 0;
-        int amountOfScenes = 0;
+        int previousWorkingHours = 0;
+        int previousDimLevel = 0;
+        int sceneIndex = 0;
 
         foreach (CLOScene scene in viewModel.Schedule.Parameters)
         {
-            if (amountOfScenes == 0)
+            if (sceneIndex == 0)
             {
                 if (scene.WorkingHours.Value != 0)
                 {
@@ -162,26 +162,26 @@ internal static class ValidationCallbacks
                     viewModel.Schedule.Parameters[0].WorkingHours.Status = ParameterStatus.Okay;
                 }
             }
-            else if (scene.WorkingHours.Value < minimalWorkingHours)
+            else if (scene.WorkingHours.Value < previousWorkingHours)
             {
-                viewModel.Schedule.Parameters[amountOfScenes].WorkingHours.Value = minimalWorkingHours;
-                viewModel.Schedule.Parameters[amountOfScenes].WorkingHours.Status = ParameterStatus.Okay;
+                viewModel.Schedule.Parameters[sceneIndex].WorkingHours.Value = previousWorkingHours;
+                viewModel.Schedule.Parameters[sceneIndex].WorkingHours.Status = ParameterStatus.Okay;
             }
-            else if(scene.WorkingHours.Value == minimalWorkingHours)
+            else if(scene.WorkingHours.Value == previousWorkingHours)
             {
                 // When two scenes share the same hours, the later scene takes the earlier scene's
                 // dim level, so the step causes no jump in level.
-                if (scene.DimLevel.Value != minimalDimLevel)
+                if (scene.DimLevel.Value != previousDimLevel)
                 {
-                    viewModel.Schedule.Parameters[amountOfScenes].DimLevel.Value = minimalDimLevel;
-                    viewModel.Schedule.Parameters[amountOfScenes].DimLevel.Status = ParameterStatus.Okay;
+                    viewModel.Schedule.Parameters[sceneIndex].DimLevel.Value = previousDimLevel;
+                    viewModel.Schedule.Parameters[sceneIndex].DimLevel.Status = ParameterStatus.Okay;
                 }   
             }
 
-            minimalWorkingHours = scene.WorkingHours.Value;
+            previousWorkingHours = scene.WorkingHours.Value;
 
-            amountOfScenes += 1;
-            minimalDimLevel = scene.DimLevel.Value;
+            sceneIndex += 1;
+            previousDimLevel = scene.DimLevel.Value;
 
         }
     }

@@ -86,17 +86,17 @@ namespace FeatureClo
 
             #region - Part - Enabled - Table -
 
-            DataTable enabledString = new DataTable();
-            enabledString.Columns.Add(Utility.FeatureSet.Clo.Enabled, typeof(bool));
+            DataTable enabledTable = new DataTable();
+            enabledTable.Columns.Add(Utility.FeatureSet.Clo.Enabled, typeof(bool));
 
             // The enabled table always holds exactly one row, which SetFeatureData and
             // HandleFeatureDataReceived read as row 0.
-            enabledString.Rows.Add(new object[] { Model.FeatureEnabled });
+            enabledTable.Rows.Add(new object[] { Model.FeatureEnabled });
 
             tPart = new FeatureGenerics.DataHandler.FeatureItemData()
             {
                 ItemName = Utility.FeatureSet.Clo.Enabled,
-                FeatureData = enabledString
+                FeatureData = enabledTable
             };
 
             // Item names act as dictionary keys, and SetFeatureData looks for exactly these two
@@ -300,9 +300,9 @@ namespace FeatureClo
             // CLOViewModelData, so Model has to satisfy both.
             CLOViewModel clo = (CLOViewModel)Model;
 
-            int transitionStepSeconds = clo.StepValue;
+            int stepValue = clo.StepValue;
             // StepValue is a divisor below, so zero is refused before any table is built.
-            if (transitionStepSeconds == 0)
+            if (stepValue == 0)
             {
                 throw new InvalidOperationException("Step value cannot be zero");
             }
@@ -314,7 +314,7 @@ namespace FeatureClo
                 var row = featureData.NewRow();
                 // Integer division drops the remainder. With StepValue 3600 and 9000 working
                 // hours, 2 is stored, and loading it back gives 7200.
-                row[Utility.FeatureSet.Clo.WorkingHours] = scene.WorkingHours.Value / transitionStepSeconds;
+                row[Utility.FeatureSet.Clo.WorkingHours] = scene.WorkingHours.Value / stepValue;
                 row[Utility.FeatureSet.Clo.DimLevel] = scene.DimLevel.Value;
                 featureData.Rows.Add(row);
             }
@@ -331,8 +331,8 @@ namespace FeatureClo
         {
             // This is the multiplier used on load, which must equal the divisor used on save for
             // values to survive a round trip.
-            int transitionStepSeconds = model.StepValue;
-            if (transitionStepSeconds == 0)
+            int stepValue = model.StepValue;
+            if (stepValue == 0)
             {
                 throw new InvalidOperationException("Step value cannot be zero");
             }

@@ -83,16 +83,16 @@ namespace FeatureClo
 
             #region - Part - Enabled - Table -
 
-            DataTable enabledString = new DataTable();
-            enabledString.Columns.Add(Utility.FeatureSet.CloHid.Enabled, typeof(bool));
+            DataTable enabledTable = new DataTable();
+            enabledTable.Columns.Add(Utility.FeatureSet.CloHid.Enabled, typeof(bool));
 
             // The table holds exactly one row, which SetFeatureData reads as row 0.
-            enabledString.Rows.Add(new object[] { Model.FeatureEnabled });
+            enabledTable.Rows.Add(new object[] { Model.FeatureEnabled });
 
             tPart = new FeatureGenerics.DataHandler.FeatureItemData()
             {
                 ItemName = Utility.FeatureSet.CloHid.Enabled,
-                FeatureData = enabledString
+                FeatureData = enabledTable
             };
 
             fData.ItemData.Add(tPart.ItemName, tPart);
