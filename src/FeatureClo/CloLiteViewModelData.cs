@@ -72,17 +72,15 @@ namespace FeatureClo
             // below can only be set after it runs; MaximumWorkingHours and InitialPowerLevel look
             // their entries up by key.
             _enabled = false;
-            StepValue = 1000;
+            StepValue = STEP_VALUE;
             InitializeParameterDictionary();
 
-            // Defaults match the class constants: working hours 0 to 120000 (default 64000), power
-            // level 1 to 100 (default 80).
-            MaximumWorkingHours.Min = 0;
-            MaximumWorkingHours.Max = 120000;
-            MaximumWorkingHours.Value = 64000;
-            InitialPowerLevel.Min = 1;
-            InitialPowerLevel.Max = 100;
-            InitialPowerLevel.Value = 80;
+            MaximumWorkingHours.Min = MIN_MAX_WORKING_HOURS;
+            MaximumWorkingHours.Max = MAX_MAX_WORKING_HOURS;
+            MaximumWorkingHours.Value = DEFAULT_MAX_WORKING_HOURS;
+            InitialPowerLevel.Min = MIN_INITIAL_POWER_LEVEL;
+            InitialPowerLevel.Max = MAX_INITIAL_POWER_LEVEL;
+            InitialPowerLevel.Value = DEFAULT_INITIAL_POWER_LEVEL;
         }
 
         /// <summary>
