@@ -140,7 +140,6 @@ class CloLiteDataHandler : FeatureDataHandlerBase, IFileDataHandler
         if (allowLoadingConfiguration)
         {
             viewModel.MaximumWorkingHours.Value = (int)item.FeatureData.Rows[0][FeatureSet.CloLite.MaximumWorkingHours];
-            item = data.ItemData[FeatureSet.CloLite.Values];
             viewModel.InitialPowerLevel.Value = (int)item.FeatureData.Rows[0][FeatureSet.CloLite.InitialPowerLevel];
         }
 

@@ -95,9 +95,9 @@ namespace FeatureClo
 		/// </summary>
 		public override void Copy(Parameter other)
 		{
-			CLOScene w = (CLOScene)other;
-			_workingHours.Copy(w.WorkingHours);
-			_dimLevel.Copy(w.DimLevel);
+			CLOScene otherScene = (CLOScene)other;
+			_workingHours.Copy(otherScene.WorkingHours);
+			_dimLevel.Copy(otherScene.DimLevel);
 		}
 
 		/// <summary>
@@ -106,20 +106,18 @@ namespace FeatureClo
 		/// </summary>
 		public int CompareTo(object obj)
 		{
-			CLOScene w = (CLOScene) obj;
+			CLOScene otherScene = (CLOScene) obj;
 
-			if (w.WorkingHours.Value > _workingHours.Value)
+			if (otherScene.WorkingHours.Value > _workingHours.Value)
 			{
 				return -1;
 			}
-			return w.WorkingHours.Value < _workingHours.Value ? 1 : 0;
+			return otherScene.WorkingHours.Value < _workingHours.Value ? 1 : 0;
 		}
 
 		public override object Clone()
 		{
-			CLOScene w = new CLOScene(this, _stepSize);
-
-			return w;
+			return new CLOScene(this, _stepSize);
 		}
 
 		/// <summary>
@@ -127,8 +125,8 @@ namespace FeatureClo
 		/// </summary>
 		public override bool Equals(Parameter other)
 		{
-			CLOScene w = (other) as CLOScene;
-			if (w == null)
+			CLOScene otherScene = other as CLOScene;
+			if (otherScene == null)
 			{
 				return false;
 			}
@@ -138,7 +136,7 @@ namespace FeatureClo
 			{
 				// Assumes the other scene's map holds the same keys, which the two constructors
 				// always add.
-				isEqual &= (entry.Value.Equals(w.ParameterMap[entry.Key]));
+				isEqual &= (entry.Value.Equals(otherScene.ParameterMap[entry.Key]));
 			}
 
 			if (isEqual == false)
@@ -146,7 +144,7 @@ namespace FeatureClo
 				return false;
 			}
 
-			return _stepSize.Equals(w._stepSize);
+			return _stepSize.Equals(otherScene._stepSize);
 		}
 
 		/// <summary>
@@ -154,15 +152,15 @@ namespace FeatureClo
 		/// </summary>
 		public override bool Equals(object obj)
 		{
-			CLOScene w = obj as CLOScene;
-			if (w == null)
+			CLOScene otherScene = obj as CLOScene;
+			if (otherScene == null)
 			{
 				return false;
 			}
 			bool isEqual = true;
 			foreach (KeyValuePair<string, Parameter> entry in _parameters)
 			{
-				isEqual &= entry.Value.Equals(w.ParameterMap[entry.Key]);
+				isEqual &= entry.Value.Equals(otherScene.ParameterMap[entry.Key]);
 			}
 			return isEqual;
 		}
@@ -191,9 +189,7 @@ namespace FeatureClo
 				{
 					// Math.Round rounds halves to even: with step 100, 250 gives 2.5, then 2, then
 					// 200, while 350 gives 4, then 400.
-					double f = WorkingHours.Value / ((double)_stepSize * 1);
-					int ff = (int)Math.Round(f);
-					_workingHours.Value = ff * _stepSize;
+					_workingHours.Value = (int)Math.Round(WorkingHours.Value / (double)_stepSize) * _stepSize;
 					// Re-validates, because snapping can move the value past Max.
 					_workingHours.Validate();
 				}

@@ -55,8 +55,8 @@ namespace FeatureClo
             // The step divides by numberOfScenes - 1 so that the last scene lands on the stop
             // values. For example, stopWorkingHours 1000 with 5 scenes gives times 0, 250, 500,
             // 750, 1000.
-            workHoursEqualStep = (float)stopWorkingHours / (float)(numberOfScenes - 1);
-            dimLevelStep = (float)(stopLevel - startLevel) / (float)(numberOfScenes - 1);
+            workHoursEqualStep = (float)stopWorkingHours / (numberOfScenes - 1);
+            dimLevelStep = (float)(stopLevel - startLevel) / (numberOfScenes - 1);
             workingHours = 0;
             dimLevel = startLevel;
             for (int i = 0; i < numberOfScenes; ++i)
@@ -89,10 +89,10 @@ namespace FeatureClo
                 return schedule;
             }
 
-            ContainerParameter<CLOScene> dubCheck = new ContainerParameter<CLOScene>("List of scenes", string.Empty);
+            ContainerParameter<CLOScene> uniqueScenes = new ContainerParameter<CLOScene>("List of scenes", string.Empty);
             // The first scene is always kept. Each later scene is compared with the previous scene
             // in the input, not with the last one kept.
-            dubCheck.Parameters.Add(schedule.Parameters[0]);
+            uniqueScenes.Parameters.Add(schedule.Parameters[0]);
 
             for (int z = 1; z < schedule.Parameters.Count; ++z)
             {
@@ -102,10 +102,10 @@ namespace FeatureClo
                     continue;
                 }
 
-                dubCheck.Parameters.Add(schedule.Parameters[z]);
+                uniqueScenes.Parameters.Add(schedule.Parameters[z]);
             }
 
-            return dubCheck;
+            return uniqueScenes;
         }
 
         /// <summary>
@@ -123,8 +123,8 @@ namespace FeatureClo
                 return scenes;
             }
 
-            var dubCheck = new List<CloScene>();
-            dubCheck.Add(scenes[0]);
+            var uniqueScenes = new List<CloScene>();
+            uniqueScenes.Add(scenes[0]);
 
             for (int z = 1; z < scenes.Count; ++z)
             {
@@ -134,17 +134,17 @@ namespace FeatureClo
                 {
                     if (scenes[z].DimLevel != scenes[z - 1].DimLevel)
                     { // Not the same dimlevel. Add to list.
-                        dubCheck.Add(scenes[z]); 
+                        uniqueScenes.Add(scenes[z]); 
                         continue;
                     }
 
                     continue; // Same dimlevel and same wh
                 }
                  
-                dubCheck.Add(scenes[z]);
+                uniqueScenes.Add(scenes[z]);
             }
 
-            return dubCheck;
+            return uniqueScenes;
         }
     }
 }
